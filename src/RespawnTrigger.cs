@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class RespawnTrigger : MonoBehaviour {
+	void OnTriggerEnter (Collider collision) {
+		Transform objectHit = collision.transform;
+		
+		Car car;
+		// Uses the root of whatever entered, which must carry a Car. Only the local player's car
+		// respawns.
+		car = objectHit.root.GetComponent<Car>();
+		if(!car.playerCar) return;
+		car.SpawnCar();
+	}
+}
