@@ -343,6 +343,7 @@ public class Garage : MonoBehaviour
         
         string unlockedString = Language.Get( "GARAGE_UNLOCKED").Replace( "${X}", "" + unlockedCarsAmount);
         unlockedString = unlockedString.Replace( "${TOTAL}", totalCars + "");
+        SGUI.Label( new Rect( 240 * GetGUIScale(), 322 * GetGUIScale(), 200 * GetGUIScale(), 20 * GetGUIScale()), unlockedString, customButton);
 
         SGUI.Label( new Rect( 177 * GetGUIScale(), 8 * GetGUIScale(), 81 * GetGUIScale(), 24 * GetGUIScale()), Language.Get( "GARAGE_CARTYPE"), customButton);
         if( SGUI.Button( new Rect( 251 * GetGUIScale(), -3, 113 * GetGUIScale(), 33), Language.Get( "GARAGE_CARTYPE0"), skin.button ))
@@ -443,6 +444,7 @@ public class Garage : MonoBehaviour
     public IEnumerator BoughtCar( int buyCarNr )
     {
         unlockedCar[ buyCarNr ] = true;
+        unlockedCarsAmount++;
         yield return StartCoroutine( SaveUnlockedCars());
         SetMaterialsColor(1);
         
@@ -524,8 +526,16 @@ public class Garage : MonoBehaviour
 		}
 	}
 	
+	/// <summary>
+	/// Tints every material of the showcase car by the value; 1 shows it as it is.
+	/// </summary>
 	public void SetMaterialsColor( float value)
 	{
+		if( !currentCar )
+			return;
+		foreach( Renderer carRenderer in currentCar.GetComponentsInChildren<Renderer>())
+			foreach( Material material in carRenderer.materials)
+				material.color = new Color( value, value, value, 1);
 	}
 
 	public IEnumerator ChangeFOV( int to ) // autocalled in Update ofcourse

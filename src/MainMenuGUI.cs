@@ -169,7 +169,7 @@ public class MainMenuGUI : MonoBehaviour
         }
         switching = true;
         int from = levelToLoad;
-        Fade.use.Alpha(blackFadeTexture, 0, 0.8f, 0.2f, EaseType.In);
+        StartCoroutine(Fade.use.Alpha(blackFadeTexture, 0, 0.8f, 0.2f, EaseType.In));
         // The 0.2 second wait is skipped during the first three seconds of play, so the switch
         // started from Awake swaps backgrounds with no visible delay.
         if (Time.time > 3)
@@ -182,7 +182,7 @@ public class MainMenuGUI : MonoBehaviour
         oldMainObj.SetActiveRecursively(false);
         oldMainObj = levelBackGrounds[to - 2];
         oldMainObj.SetActiveRecursively(true);
-        Fade.use.Alpha(blackFadeTexture, 0.8f, 0, 0.2f, EaseType.Out);
+        StartCoroutine(Fade.use.Alpha(blackFadeTexture, 0.8f, 0, 0.2f, EaseType.Out));
         bestScore = PlayerPrefs.GetInt("bestscore" + to, 0);
         PlayerPrefs.SetInt("lastLevelToLoad", to);
         // levelToLoad is updated last, because from was read from it above; setting it earlier
@@ -460,6 +460,7 @@ public class MainMenuGUI : MonoBehaviour
             }
             if (SGUI.Button(new Rect(Screen.width - 124, Screen.height - 75, 122, 22), Language.Get("MAINMENU_CHANGECAR"), customButton))
             {
+                SwitchMenu("garage");
             }
             if (SGUI.Button(new Rect(65, Screen.height - 282, 200, 30), Language.Get("MAINMENU_PLAYNOW_BUTTON"), customButton))
             {

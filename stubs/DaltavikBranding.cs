@@ -9,7 +9,7 @@ public class DaltavikBranding {
 	public static Texture2D GetLogo () {
 		if (logo == null) {
 			logo = new Texture2D(200, 30);
-			logo.name = "more games logo";
+			logo.name = "more games";
 		}
 		return logo;
 	}

@@ -7,7 +7,7 @@ public class SpilBranding {
 	public static Texture2D GetLogo () {
 		if (logo == null) {
 			logo = new Texture2D(256, 128);
-			logo.name = "SpilBranding logo";
+			logo.name = "publisher logo";
 		}
 		return logo;
 	}

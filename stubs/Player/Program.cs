@@ -110,15 +110,15 @@ namespace StandInPlayer
 			Engine.Frame();
 		}
 
-		/// <summary>Clicks the centre of the first thing the last GUI pass drew with that text
-		/// (or, failing that, with a texture of that name).</summary>
+		/// <summary>Clicks the centre of the first thing the last GUI pass drew with that text: a whole text,
+		/// then a whole texture name, before a text and then a texture name that holds it.</summary>
 		static bool ClickText(string text)
 		{
-			foreach (bool byTexture in new[] { false, true })
+			for (int pass = 0; pass < 4; pass++)
 				foreach (GUIRecord r in GUI.lastPass)
 				{
-					string s = byTexture ? r.texture : r.text;
-					if (string.IsNullOrEmpty(s) || s.IndexOf(text, StringComparison.OrdinalIgnoreCase) < 0) continue;
+					string s = pass % 2 == 1 ? r.texture : r.text;
+					if (string.IsNullOrEmpty(s) || (pass < 2 ? !s.Trim().Equals(text, StringComparison.OrdinalIgnoreCase) : s.IndexOf(text, StringComparison.OrdinalIgnoreCase) < 0)) continue;
 					GUI.Click(r.rect.x + r.rect.width / 2, r.rect.y + r.rect.height / 2);
 					return true;
 				}
