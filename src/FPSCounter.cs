@@ -17,9 +17,9 @@ public class FPSCounter : MonoBehaviour {
 	float lastTime;
 	
 	void Awake(){
-		// True when "autoOptimize" is 1 or missing, and in that case automatic quality changes are
-		// skipped.
-		MANUALLYCHANGEDQ=PlayerPrefs.GetInt("autoOptimize",1)==1 ? true : false;
+		// True when "autoOptimize" is 0, saved when the player picks a quality by hand; then
+		// automatic quality changes are skipped.
+		MANUALLYCHANGEDQ=PlayerPrefs.GetInt("autoOptimize",1)==0 ? true : false;
 		lastFrameCount=Time.frameCount;
 		lastTime=Time.time;
 	}

@@ -230,11 +230,9 @@ public class GameMenu : MonoBehaviour {
     }
 
     /// <summary>
-    /// OpenChangeCar runs as soon as this page draws, before any button is pressed.
+    /// Asks before leaving; the page's change-car button leaves for the garage.
     /// </summary>
     void ChangeCarSureMenu() {
-        OpenChangeCar();
-
         SGUI.Box(new Rect(Screen.width / 2 - 190, Screen.height / 2 - 110, 360, 180), "", skin.box);
 
         GUI.BeginGroup(new Rect(Screen.width / 2 - 180, Screen.height / 2 - 100, 360, 180));

@@ -27,8 +27,9 @@ namespace StandInPlayer
 			Transform t = car.transform;
 			Rigidbody body = car.AddComponent<Rigidbody>();
 			body.mass = 40f;
-			BoxCollider box = Levels.Box(car, new Vector3(1.8f, 0.7f, 4f), false);
-			box.center = new Vector3(0, 0.45f, 0);
+			// The wheels sit inside the body's box, so that the box, not the wheels, meets the ground on a hard landing.
+			BoxCollider box = Levels.Box(car, new Vector3(2f, 0.8f, 4f), false);
+			box.center = new Vector3(0, 0.3f, 0);
 			AudioSource engine = car.AddComponent<AudioSource>();
 			engine.clip = Levels.Clip("engine", 2f);
 			engine.loop = true;
@@ -36,11 +37,11 @@ namespace StandInPlayer
 			Car c = car.AddComponent<Car>();
 			c.frontWheelSteering = true;
 			c.rearWheelDrive = true;
-			c.minSteeringAngle = 8f;
-			c.maxSteeringAngle = 30f;
+			c.minSteeringAngle = 4f;
+			c.maxSteeringAngle = 20f;
 			c.highSpeed = 40f;
 			c.motorDrag = 1f;
-			c.maxAcceleration = 30f;
+			c.maxAcceleration = 60f;
 			c.maxMotorSpeed = 40f;
 			c.minTorque = 60f;
 			c.maxTorque = 300f;
@@ -55,10 +56,10 @@ namespace StandInPlayer
 			car.AddComponent<NetworkView>();
 
 			Levels.Rend(Levels.Obj("Body", new Vector3(0, 0.45f, 0), t), 2);
-			Wheel(car, WheelType.FrontLeft, new Vector3(-0.8f, 0, 1.4f));
-			Wheel(car, WheelType.FrontRight, new Vector3(0.8f, 0, 1.4f));
-			Wheel(car, WheelType.BackLeft, new Vector3(-0.8f, 0, -1.4f));
-			Wheel(car, WheelType.BackRight, new Vector3(0.8f, 0, -1.4f));
+			Wheel(car, WheelType.FrontLeft, new Vector3(-0.95f, 0, 1.4f));
+			Wheel(car, WheelType.FrontRight, new Vector3(0.95f, 0, 1.4f));
+			Wheel(car, WheelType.BackLeft, new Vector3(-0.95f, 0, -1.4f));
+			Wheel(car, WheelType.BackRight, new Vector3(0.95f, 0, -1.4f));
 
 			GameObject horn = Levels.Obj("horn", Vector3.zero, t);
 			Levels.Sound(horn, "horn", 0.8f);
@@ -80,7 +81,9 @@ namespace StandInPlayer
 			w.wheelType = type;
 			w.wheelGraphicTransform = graphic.transform;
 			w.wheelRadius = 0.35f;
-			w.suspensionRange = 0.3f;
+			w.suspensionRange = 0.6f;
+			w.suspensionForce = 500f;
+			w.suspensionDamp = 50f;
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace StandInPlayer
 			Gate("GATE_GAP_CANYON", false, 280);
 
 			GameObject respawn = Levels.Obj("RespawnTrigger", new Vector3(40, 2, 60), null);
-			Levels.Box(respawn, new Vector3(10, 4, 10), true);
+			Levels.Box(respawn, new Vector3(40, 4, 120), true);
 			respawn.AddComponent<RespawnTrigger>();
 		}
 
@@ -69,12 +69,20 @@ namespace StandInPlayer
 			Transform t = level.transform;
 			Levels.Box(Levels.Obj("Ground", new Vector3(0, -5, 650), t), new Vector3(400, 10, 1700), false);
 
-			GameObject ramp = Levels.Obj("Ramp", Vector3.zero, t);
-			ramp.transform.rotation = Quaternion.Euler(-RampAngle, 0, 0);
-			Vector3 up = ramp.transform.up, along = ramp.transform.forward;
-			ramp.transform.position = new Vector3(0, 0, RampStartZ) + along * (RampLength / 2) - up * 0.5f;
-			Levels.Box(ramp, new Vector3(14, 1, RampLength), false);
-			Levels.Rend(ramp, 1);
+			// The ramp bends up in steps to its full angle, so that a fast car's wheels follow it.
+			Vector3 start = new Vector3(0, 0, RampStartZ);
+			float[] angles = { 4, 8, 12, RampAngle };
+			float[] lengths = { 6, 6, 6, RampLength };
+			for (int i = 0; i < angles.Length; i++)
+			{
+				GameObject ramp = Levels.Obj("Ramp", Vector3.zero, t);
+				ramp.transform.rotation = Quaternion.Euler(-angles[i], 0, 0);
+				Vector3 up = ramp.transform.up, along = ramp.transform.forward;
+				ramp.transform.position = start + along * (lengths[i] / 2) - up * 0.5f;
+				Levels.Box(ramp, new Vector3(14, 1, lengths[i] + 0.2f), false);
+				Levels.Rend(ramp, 1);
+				start += along * lengths[i];
+			}
 
 			GameObject wall = Levels.Obj("Wall", new Vector3(0, 5, WallZ), t);
 			Levels.Box(wall, new Vector3(60, 10, 2), false);

@@ -295,19 +295,21 @@ namespace UnityEngine
 			comp.gameObject.components.Remove(comp);
 		}
 
-		/// <summary>Destroys what is not kept, builds level n, wakes it and tells every object.</summary>
+		/// <summary>Destroys what is not kept, builds level n, wakes it and tells every object of a level loaded later.</summary>
 		public static void LoadLevelNow(int n)
 		{
 			foreach (GameObject go in scene.ToArray())
 				if (!go.destroyed && !go.transform.root.gameObject.keep) DestroyNow(go.transform.root.gameObject);
+			bool first = Application.loadedLevelNumber < 0;
 			Application.loadedLevelNumber = n;
 			Print("level " + n + " loaded");
-			int first = scene.Count;
+			int start = scene.Count;
 			buildingLevel = true;
 			try { levelBuilder(n); } finally { buildingLevel = false; }
-			for (int i = first; i < scene.Count; i++) Awake(scene[i]);
+			for (int i = start; i < scene.Count; i++) Awake(scene[i]);
 			FlushDestroys();
-			foreach (GameObject go in scene.ToArray())
+			// As in the engine, the level the player starts with is not announced.
+			if (!first) foreach (GameObject go in scene.ToArray())
 				if (go.activeSelf && !go.destroyed) go.SendMessage("OnLevelWasLoaded", n);
 		}
 

@@ -173,17 +173,23 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>The machine the player runs on: a named stand-in device.</summary>
 	public static class SystemInfo
 	{
-		public static string graphicsDeviceName { get { return "Stand-in Graphics Device 1000"; } }
-		public static string graphicsDeviceVendor { get { return "Stand-in Vendor"; } }
+		public static string graphicsDeviceName = "Stand-in Graphics Device 1000";
+		public static string graphicsDeviceVendor = "Stand-in Vendor";
 	}
 
 	public static class Screen
 	{
 		public static int width { get { return 800; } }
 		public static int height { get { return 600; } }
-		public static bool fullScreen;
+		static bool full;
+		public static bool fullScreen
+		{
+			get { return full; }
+			set { if (full != value) Engine.Print("full screen " + (value ? "on" : "off")); full = value; }
+		}
 	}
 
 	public enum KeyCode { None, Space, Escape, Return, Alpha0, F1, F11, R, C }

@@ -72,6 +72,18 @@ static class Play
 		return output.ToString();
 	}
 
+	/// <summary>Goes on with more commands in the running game.</summary>
+	public static string More(string script)
+	{
+		StringWriter output = new StringWriter();
+		Engine.output = output.WriteLine;
+		foreach (string line in script.Split('\n')) Program.Execute(line.Trim(), output);
+		return output.ToString();
+	}
+
+	/// <summary>From the start to driving in the free-roam desert level, with the help screen closed.</summary>
+	public const string FreeRoam = "wait 4\nclick continue\nclick play\nclick freeroam\nwait 0.2\nclick start playing\n";
+
 	/// <summary>The text after the last "screen" command.</summary>
 	public static string LastScreen(string output)
 	{
