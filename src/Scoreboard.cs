@@ -76,10 +76,9 @@ public class Scoreboard : MonoBehaviour {
 		
 		messagesList=new ArrayList();
 		
-		// Each total is the tagged object count plus one, e.g. 4 objects tagged "Loopings" show a
-		// total of 5.
-		totalLoopings=GameObject.FindGameObjectsWithTag("Loopings").Length+1;
-		totalGaps=GameObject.FindGameObjectsWithTag("Gaps").Length+1;
+		// Each total is the tagged object count, e.g. 4 objects tagged "Loopings" show a total of 4.
+		totalLoopings=GameObject.FindGameObjectsWithTag("Loopings").Length;
+		totalGaps=GameObject.FindGameObjectsWithTag("Gaps").Length;
 		
 		playerName = PlayerPrefs.GetString("playerName");
 	

@@ -40,9 +40,9 @@ namespace StandInPlayer
 
 			Gate("GATE_GAP_BRIDGE", false, 120);
 			Gate("GATE_LOOPING_SMALL", true, 140);
-			Gate("GATE_GAP_TUNNEL", false, 200);
+			Gate("GATE_GAP_TUNNEL", false, 220);
 			Gate("GATE_LOOPING_BIG", true, 260);
-			Gate("GATE_GAP_CANYON", false, 280);
+			Gate("GATE_GAP_CANYON", false, 300);
 
 			GameObject respawn = Levels.Obj("RespawnTrigger", new Vector3(40, 2, 60), null);
 			Levels.Box(respawn, new Vector3(40, 4, 120), true);
