@@ -322,7 +322,7 @@ public class Events : MonoBehaviour {
             scoreBoardMessage = Language.Get("EVENT_PICKUP_FINISHED").Replace("${PLAYER}", playerName).Replace("${COINS}", "" + ourBestCounter).Replace("${TOTAL}", "" + numEventObjects);
             didWin = true;
         }
-        networkView.RPC("FinishedEvent", RPCMode.Others, didWin, our_best_picker, scoreBoardMessage);
+        networkView.RPC("FinishedEvent", RPCMode.All, didWin, our_best_picker, scoreBoardMessage);
     }
 
     public void GapEventFailed() {
@@ -340,7 +340,7 @@ public class Events : MonoBehaviour {
         }
 
         string scoreBoardMessage = Language.Get("EVENT_GAP_FAILED");
-        networkView.RPC("FinishedEvent", RPCMode.Others, false, Network.player, scoreBoardMessage);
+        networkView.RPC("FinishedEvent", RPCMode.All, false, Network.player, scoreBoardMessage);
     }
 
     public void FinishedPurpleGapEvent(NetworkPlayer theWinner) {
@@ -351,7 +351,7 @@ public class Events : MonoBehaviour {
         scoreboard.AddScore(1000);
 
         string scoreBoardMessage = Language.Get("EVENT_GAP_FINISHED").Replace("${PLAYER}", PlayerPrefs.GetString("playerName"));
-        networkView.RPC("FinishedEvent", RPCMode.Others, true, theWinner, scoreBoardMessage);
+        networkView.RPC("FinishedEvent", RPCMode.All, true, theWinner, scoreBoardMessage);
     }
 
     public void FinishedScoreEvent(ArrayList scoreListCopy, int scoreGoal) {
@@ -383,7 +383,7 @@ public class Events : MonoBehaviour {
             scoreBoardMessage = Language.Get("EVENT_SCORE_NOONE").Replace("${X}", "" + gain).Replace("${Y}", "" + scoreGoal);
         }
 
-        networkView.RPC("FinishedEvent", RPCMode.Others, didWin, bestGainer.networkPlayer, scoreBoardMessage);
+        networkView.RPC("FinishedEvent", RPCMode.All, didWin, bestGainer.networkPlayer, scoreBoardMessage);
     }
 
     public void CheckpointEventFailed() {
@@ -401,7 +401,7 @@ public class Events : MonoBehaviour {
         }
 
         string scoreBoardMessage = Language.Get("EVENT_CP_FAILED");
-        networkView.RPC("FinishedEvent", RPCMode.Others, false, Network.player, scoreBoardMessage);
+        networkView.RPC("FinishedEvent", RPCMode.All, false, Network.player, scoreBoardMessage);
     }
 
     public void FinishedCPEvent(NetworkPlayer theWinner) {
@@ -420,7 +420,7 @@ public class Events : MonoBehaviour {
         Scoreboard.SP.AddScore(1000);
 
         string scoreBoardMessage = Language.Get("EVENT_CP_FINISHED").Replace("${PLAYER}", PlayerPrefs.GetString("playerName"));
-        networkView.RPC("FinishedEvent", RPCMode.Others, true, theWinner, scoreBoardMessage);
+        networkView.RPC("FinishedEvent", RPCMode.All, true, theWinner, scoreBoardMessage);
     }
 
     [RPC]

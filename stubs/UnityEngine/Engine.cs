@@ -23,7 +23,7 @@ namespace UnityEngine
 		internal static List<Object> pendingDestroy = new List<Object>();
 		static List<Coroutine> coroutines = new List<Coroutine>();
 		static List<InvokeEntry> invokes = new List<InvokeEntry>();
-		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		static bool buildingLevel, buildingPrefab;
 		internal static int pendingLevel = -1;
 
@@ -72,7 +72,7 @@ namespace UnityEngine
 
 		static MethodInfo Find(Type type, string name)
 		{
-			string key = type.FullName + ":" + name;
+			(Type, string) key = (type, name);
 			MethodInfo m;
 			if (methods.TryGetValue(key, out m)) return m;
 			for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -191,12 +191,11 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in scene.ToArray())
 			{
-				if (!go.activeSelf || go.destroyed) continue;
-				foreach (Component c in go.components.ToArray())
+				List<Component> components = go.components;
+				for (int i = 0; i < components.Count && go.activeSelf && !go.destroyed; i++)
 				{
-					MonoBehaviour b = c as MonoBehaviour;
+					MonoBehaviour b = components[i] as MonoBehaviour;
 					if (b == (object)null || !b.enabled || b.destroyed || !b.awoke || (needStart && !b.started)) continue;
-					if (!go.activeSelf) break;
 					Call(b, message, null);
 				}
 			}
@@ -227,6 +226,7 @@ namespace UnityEngine
 			RunStarts();
 			while (Time.NextFixedStep())
 			{
+				Physics.Moved();
 				Broadcast("FixedUpdate", true);
 				Physics.Step();
 			}

@@ -105,15 +105,6 @@ namespace UnityEngine
 				c[i] = transform.TransformPoint(center + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z));
 			return c;
 		}
-
-		/// <summary>The point in the box's own axes, measured from its centre, unscaled.</summary>
-		internal Vector3 Local(Vector3 world) { return Quaternion.Inverse(transform.rotation) * (world - WorldCenter); }
-
-		internal bool Contains(Vector3 world)
-		{
-			Vector3 l = Local(world), h = HalfExtents;
-			return Math.Abs(l.x) < h.x && Math.Abs(l.y) < h.y && Math.Abs(l.z) < h.z;
-		}
 	}
 
 	/// <summary>Holds a radius only; the game's own wheel code does the wheel physics.</summary>
@@ -135,6 +126,35 @@ namespace UnityEngine
 		static HashSet<long> contacts = new HashSet<long>();
 		static HashSet<long> overlaps = new HashSet<long>();
 		static Dictionary<Object, int> ids = new Dictionary<Object, int>();
+		static List<Posed> posed;
+
+		/// <summary>A box collider's pose, taken once a step.</summary>
+		class Posed
+		{
+			public BoxCollider box;
+			public Rigidbody body;
+			public Vector3 center, half;
+			public Quaternion rotation, inverse;
+			public float reach;
+
+			public Posed(BoxCollider b)
+			{
+				box = b;
+				body = BodyOf(b);
+				center = b.WorldCenter;
+				half = b.HalfExtents;
+				rotation = b.transform.rotation;
+				inverse = Quaternion.Inverse(rotation);
+				reach = half.magnitude;
+			}
+
+			public Vector3 Local(Vector3 world) { return inverse * (world - center); }
+			public bool Contains(Vector3 world)
+			{
+				Vector3 l = Local(world);
+				return Math.Abs(l.x) < half.x && Math.Abs(l.y) < half.y && Math.Abs(l.z) < half.z;
+			}
+		}
 
 		static int Id(Object o)
 		{
@@ -145,21 +165,25 @@ namespace UnityEngine
 
 		static long Pair(Object a, Object b) { return ((long)Id(a) << 32) | (uint)Id(b); }
 
-		static void Boxes(List<Rigidbody> bodies, List<BoxCollider> solid, List<BoxCollider> triggers)
+		/// <summary>The box colliders of the scene as they stand; taken again after each step.</summary>
+		static List<Posed> Boxes()
 		{
+			if (posed != null) return posed;
+			posed = new List<Posed>();
 			foreach (GameObject go in Engine.Scene())
 			{
 				if (!go.activeSelf || go.destroyed) continue;
 				foreach (Component c in go.components)
 				{
-					if (c is Rigidbody && !c.destroyed) bodies.Add((Rigidbody)c);
 					BoxCollider b = c as BoxCollider;
-					if (b == (object)null || !b.enabled || b.destroyed) continue;
-					if (b.isTrigger) triggers.Add(b);
-					else if (BodyOf(b) == null) solid.Add(b);
+					if (b != (object)null && b.enabled && !b.destroyed) posed.Add(new Posed(b));
 				}
 			}
+			return posed;
 		}
+
+		/// <summary>What moved since the boxes were taken is taken again.</summary>
+		internal static void Moved() { posed = null; }
 
 		static Rigidbody BodyOf(Collider c)
 		{
@@ -174,48 +198,50 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			float dt = Time.fixedDeltaTime;
-			List<Rigidbody> bodies = new List<Rigidbody>();
-			List<BoxCollider> solid = new List<BoxCollider>(), triggers = new List<BoxCollider>();
-			Boxes(bodies, solid, triggers);
+			List<Posed> boxes = Boxes();
 			HashSet<long> newContacts = new HashSet<long>(), newOverlaps = new HashSet<long>();
-			foreach (Rigidbody body in bodies)
+			foreach (Rigidbody body in Object.FindObjectsOfType(typeof(Rigidbody)))
 			{
 				body.Integrate(dt);
 				BoxCollider box = body.Box();
 				if (box == null || !box.enabled) continue;
-				foreach (BoxCollider s in solid)
+				foreach (Posed s in boxes)
 				{
+					if (s.box.isTrigger || s.body != null) continue;
 					Vector3 hit;
 					if (!Resolve(body, box, s, out hit)) continue;
-					long key = Pair(box, s);
+					long key = Pair(box, s.box);
 					newContacts.Add(key);
 					if (contacts.Contains(key)) continue;
 					Collision info = new Collision();
 					info.relativeVelocity = hit;
-					info.collider = s;
+					info.collider = s.box;
 					body.gameObject.SendMessage("OnCollisionEnter", info);
 				}
-				foreach (BoxCollider t in triggers)
+				Posed moved = new Posed(box);
+				foreach (Posed t in boxes)
 				{
-					if (BodyOf(t) == body || !Overlap(box, t)) continue;
-					long key = Pair(box, t);
+					if (!t.box.isTrigger || t.body == body || (t.center - moved.center).magnitude > t.reach + moved.reach || !Overlap(moved, t)) continue;
+					long key = Pair(box, t.box);
 					newOverlaps.Add(key);
 					if (overlaps.Contains(key)) continue;
-					t.gameObject.SendMessage("OnTriggerEnter", box);
-					body.gameObject.SendMessage("OnTriggerEnter", t);
+					t.box.gameObject.SendMessage("OnTriggerEnter", box);
+					body.gameObject.SendMessage("OnTriggerEnter", t.box);
 				}
 			}
 			contacts = newContacts;
 			overlaps = newOverlaps;
+			posed = null;
 		}
 
 		/// <summary>Pushes the body's corners out of a static box along its nearest face and takes away
 		/// their speed into that face, with friction. Gives the speed of the hit.</summary>
-		static bool Resolve(Rigidbody body, BoxCollider box, BoxCollider s, out Vector3 hitVelocity)
+		static bool Resolve(Rigidbody body, BoxCollider box, Posed s, out Vector3 hitVelocity)
 		{
 			hitVelocity = Vector3.zero;
+			if ((box.WorldCenter - s.center).magnitude > s.reach + box.HalfExtents.magnitude) return false;
 			bool touched = false;
-			Vector3 h = s.HalfExtents;
+			Vector3 h = s.half;
 			float hitSpeed = -1f;
 			foreach (Vector3 corner in box.Corners())
 			{
@@ -230,7 +256,7 @@ namespace UnityEngine
 				}
 				Vector3 ln = Vector3.zero;
 				ln[axis] = l[axis] >= 0 ? 1f : -1f;
-				Vector3 n = s.transform.rotation * ln;
+				Vector3 n = s.rotation * ln;
 				body.transform.position += n * depth;
 				Vector3 p = corner + n * depth;
 				Vector3 v = body.GetPointVelocity(p);
@@ -256,10 +282,9 @@ namespace UnityEngine
 		}
 
 		/// <summary>Separating-axis test of two oriented boxes.</summary>
-		static bool Overlap(BoxCollider a, BoxCollider b)
+		static bool Overlap(Posed a, Posed b)
 		{
-			Quaternion ra = a.transform.rotation, rb = b.transform.rotation;
-			Vector3[] axes = { ra * Vector3.right, ra * Vector3.up, ra * Vector3.forward, rb * Vector3.right, rb * Vector3.up, rb * Vector3.forward };
+			Vector3[] axes = { a.rotation * Vector3.right, a.rotation * Vector3.up, a.rotation * Vector3.forward, b.rotation * Vector3.right, b.rotation * Vector3.up, b.rotation * Vector3.forward };
 			List<Vector3> tests = new List<Vector3>(axes);
 			for (int i = 0; i < 3; i++)
 				for (int j = 3; j < 6; j++)
@@ -267,15 +292,14 @@ namespace UnityEngine
 					Vector3 c = Vector3.Cross(axes[i], axes[j]);
 					if (c.sqrMagnitude > 1e-6f) tests.Add(c.normalized);
 				}
-			Vector3 d = b.WorldCenter - a.WorldCenter;
-			Vector3 ha = a.HalfExtents, hb = b.HalfExtents;
+			Vector3 d = b.center - a.center;
 			foreach (Vector3 axis in tests)
 			{
 				float pa = 0f, pb = 0f;
 				for (int i = 0; i < 3; i++)
 				{
-					pa += ha[i] * Math.Abs(Vector3.Dot(axes[i], axis));
-					pb += hb[i] * Math.Abs(Vector3.Dot(axes[i + 3], axis));
+					pa += a.half[i] * Math.Abs(Vector3.Dot(axes[i], axis));
+					pb += b.half[i] * Math.Abs(Vector3.Dot(axes[i + 3], axis));
 				}
 				if (Math.Abs(Vector3.Dot(d, axis)) > pa + pb) return false;
 			}
@@ -295,31 +319,28 @@ namespace UnityEngine
 			if (dir == Vector3.zero) return false;
 			float best = distance;
 			bool found = false;
-			foreach (GameObject go in Engine.Scene())
+			foreach (Posed b in Boxes())
 			{
-				if (!go.activeSelf || go.destroyed) continue;
-				foreach (Component c in go.components)
-				{
-					BoxCollider b = c as BoxCollider;
-					if (b == (object)null || !b.enabled || b.isTrigger || b.destroyed || b.Contains(origin)) continue;
-					float t;
-					Vector3 normal;
-					if (!Slab(b, origin, dir, out t, out normal) || t > best) continue;
-					best = t;
-					found = true;
-					hitInfo.distance = t;
-					hitInfo.point = origin + dir * t;
-					hitInfo.normal = normal;
-					hitInfo.collider = b;
-				}
+				if (b.box.isTrigger) continue;
+				Vector3 toBox = b.center - origin;
+				float along = Vector3.Dot(toBox, dir);
+				if (along < -b.reach || along > best + b.reach || (toBox - dir * along).magnitude > b.reach || b.Contains(origin)) continue;
+				float t;
+				Vector3 normal;
+				if (!Slab(b, origin, dir, out t, out normal) || t > best) continue;
+				best = t;
+				found = true;
+				hitInfo.distance = t;
+				hitInfo.point = origin + dir * t;
+				hitInfo.normal = normal;
+				hitInfo.collider = b.box;
 			}
 			return found;
 		}
 
-		static bool Slab(BoxCollider b, Vector3 origin, Vector3 dir, out float hit, out Vector3 normal)
+		static bool Slab(Posed b, Vector3 origin, Vector3 dir, out float hit, out Vector3 normal)
 		{
-			Quaternion inv = Quaternion.Inverse(b.transform.rotation);
-			Vector3 o = b.Local(origin), d = inv * dir, h = b.HalfExtents;
+			Vector3 o = b.Local(origin), d = b.inverse * dir, h = b.half;
 			float near = 0f, far = float.MaxValue;
 			int axis = -1;
 			float sign = 1f;
@@ -343,7 +364,7 @@ namespace UnityEngine
 			hit = near;
 			Vector3 ln = Vector3.zero;
 			ln[axis] = sign;
-			normal = b.transform.rotation * ln;
+			normal = b.rotation * ln;
 			return true;
 		}
 	}
