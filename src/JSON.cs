@@ -87,7 +87,7 @@ public class JSON : MonoBehaviour
 			// Close container
 			if (c == ']' || c == '}') {
 				// Save value
-				if (bValue || sValue != null) {
+				if (bValue || sValue != "") {
 					if (refIsNode) {
 						rStack.Add( sValue);
 					} else {
@@ -122,7 +122,7 @@ public class JSON : MonoBehaviour
 			// Container separator?
 			if (c == ',') {
 				// Save value
-				if (bValue || sValue != null) {
+				if (bValue || sValue != "") {
 					if (refIsNode) {
 						rStack.Add( sValue);
 					} else {
@@ -139,7 +139,7 @@ public class JSON : MonoBehaviour
 			sValue += c;
 		}
 		// Save compleating
-		if (bValue || sValue != null) {
+		if (bValue || sValue != "") {
 			if (refIsNode) {
 				rStack.Add( sValue);
 			} else {

@@ -20,6 +20,8 @@ public class Preloader : MonoBehaviour
     
     void Awake()
     {
+        // The own-site check, once at the start of the program; outside a web page it does nothing.
+        AntiHotlink.TestPiracy();
         Time.timeScale = 1.0f;
         SGUI.Init();
         
