@@ -263,7 +263,7 @@ namespace UnityEngine
 		/// <summary>The top is excluded.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : rnd.Next(min, max); }
 		/// <summary>The top is included.</summary>
-		public static float Range(float min, float max) { return min + (float)rnd.NextDouble() * (max - min); }
+		public static float Range(float min, float max) { return min + (float)(rnd.Next() / (double)(int.MaxValue - 1)) * (max - min); }
 		public static float value { get { return (float)rnd.NextDouble(); } }
 	}
 }

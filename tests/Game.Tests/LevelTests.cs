@@ -21,6 +21,7 @@ public class LevelTests
 		output = Play.More("click start playing\nhold Vertical 1\nwait 4\nscreen\n");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.DoesNotContain("Helpscreens", Play.LastScreen(output));
+		Assert.DoesNotContain("\"Event: \"", output);
 		Transform car = Car.SP.transform, cam = Camera.main.transform;
 		Assert.True(car.position.z > 20f);
 		Assert.InRange(car.position.z - cam.position.z, 3f, 12f);
