@@ -125,7 +125,6 @@ namespace UnityEngine
 		public static void Label(Rect position, Texture image) { Label(position, image, skin.label); }
 		public static void Label(Rect position, Texture image, GUIStyle style) { if (image) Record("label", position, null, image); }
 
-		public static bool Button(Rect position, string text) { return Button(position, text, skin.button); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Hit(Record("button", position, text, null)); }
 		public static bool Button(Rect position, Texture image, GUIStyle style) { return Hit(Record("button", position, null, image)); }
 
@@ -175,7 +174,6 @@ namespace UnityEngine
 			EndGroup();
 			return clientRect;
 		}
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return Window(id, clientRect, func, text, skin.window); }
 
 		public static void BeginGroup(Rect position)
 		{

@@ -23,7 +23,6 @@ namespace UnityEngine
 	public class BitStream
 	{
 		public bool isWriting;
-		public bool isReading { get { return !isWriting; } }
 		public void Serialize(ref bool value) {}
 		public void Serialize(ref float value) {}
 	}

@@ -27,7 +27,6 @@ namespace UnityEngine
 		internal BoxCollider Box() { return GetComponent<BoxCollider>(); }
 		internal Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
-		public void AddForce(Vector3 f) { force += f; }
 		public void AddForceAtPosition(Vector3 f, Vector3 position)
 		{
 			force += f;
