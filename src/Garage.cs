@@ -155,6 +155,7 @@ public class Garage : MonoBehaviour
 		if( !unlockedCar[ currentCarNr ]) // onone owns it!
 		{
 			currentCarNr = 48;
+			SwitchCarType( GetCarType( currentCarNr));
 			StartCoroutine( SwitchCar( currentCarNr));
 			SelectCar( currentCarNr );
 		}

@@ -124,6 +124,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void AfterTheClockResetTheGarageOpensOnTheFreeCarsType()
+	{
+		string prefs = Play.Prefs(Play.Today + 10, 300, "string unlockedcars 0#1#2#48\nint carInt 2\n");
+		string output = Play.Run("wait 3\nclick change car\nwait 1\nscreen\n", prefs);
+		Assert.DoesNotContain("exception", output);
+		string garage = Play.LastScreen(output);
+		Assert.Contains("[car 48]", garage);
+		Assert.Contains("\"Starter\"", garage);
+		Assert.Contains("\"SELECTED\"", garage);
+	}
+
+	[Fact]
 	public void ALockedCarOnTheStandIsDarkened()
 	{
 		Play.Run(Menu + "click change car\nwait 0.5\nclick car 50\nwait 0.5\n");
