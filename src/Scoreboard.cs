@@ -58,6 +58,8 @@ public class Scoreboard : MonoBehaviour {
 		bestScore=PlayerPrefs.GetInt("bestscore"+Application.loadedLevel,0);
 		SP=this;
 		score=0;
+		loopingCount=0;
+		gapCount=0;
 	}
 	
 	private ArrayList messagesList;

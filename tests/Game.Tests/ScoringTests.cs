@@ -98,6 +98,18 @@ public class ScoringTests
 	}
 
 	[Fact]
+	public void ASecondVisitCountsTheGatesFromNoneAndPaysForFindingThemAllAgain()
+	{
+		string again = "release Vertical\nclick menu\nclick exit game\nwait 0.5\nclick play\nclick freeroam\nwait 0.2\nclick start playing\n";
+		Play.Run(Play.FreeRoam + "hold Vertical 1\nwait 16\n" + again + "hold Vertical 1\nwait 16\n");
+		string output = Play.More("click stats\nscreen\n");
+		Assert.Contains("\"Loopings: 2/2\"", output);
+		Assert.Contains("\"Special gaps: 3/3\"", output);
+		Assert.Contains("You found all loopings! 1000 points!", output);
+		Assert.Contains("You found all special gaps! 1000 points!", output);
+	}
+
+	[Fact]
 	public void TheScoreShowsInTheHudAndTheStatsAndTheBestIsKeptPerLevel()
 	{
 		string prefs = Play.Prefs(Play.Today, 0, "int bestscore2 40\n");
