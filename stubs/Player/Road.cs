@@ -1,6 +1,6 @@
 // Stand-in for the in-game scenes: the spawn points and, on the straight road ahead of them along
-// +z, the checkpoints, coins and gates; the respawn trigger beside the road; and the level prefab
-// with the ground, the ramp, the wall and the scenery.
+// +z, the checkpoints, coins and gates; the respawn triggers beside the road and under the level;
+// and the level prefab with the ground, the ramp, the wall and the scenery.
 using UnityEngine;
 
 namespace StandInPlayer
@@ -47,6 +47,12 @@ namespace StandInPlayer
 			GameObject respawn = Levels.Obj("RespawnTrigger", new Vector3(40, 2, 60), null);
 			Levels.Box(respawn, new Vector3(40, 4, 120), true);
 			respawn.AddComponent<RespawnTrigger>();
+
+			// Under the whole level, wider than the ground: a car that leaves the ground's edge is
+			// spawned back.
+			GameObject below = Levels.Obj("RespawnTrigger", new Vector3(0, -30, 650), null);
+			Levels.Box(below, new Vector3(1200, 20, 2700), true);
+			below.AddComponent<RespawnTrigger>();
 		}
 
 		static void Gate(string messageKey, bool looping, float z)

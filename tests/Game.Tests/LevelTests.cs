@@ -97,14 +97,16 @@ public class LevelTests
 		Assert.InRange(car.position.y, 140f, 153f);
 		Assert.InRange(Car.SP.rigidbody.velocity.y, -10f, 0f);
 
-		// Thrown off the side of the level, it keeps being put back up instead of falling on.
+		// Thrown off the side of the level, it falls into the respawn trigger under the level.
 		Play.Run(Play.FreeRoam + "wait 1\n");
 		Car.SP.rigidbody.velocity = new Vector3(0, 20, 0);
 		Play.More("wait 0.2\n");
 		Car.SP.rigidbody.velocity = new Vector3(-120, 0, 0);
-		Play.More("wait 8\n");
+		Play.More("wait 3\n");
 		Assert.True(Car.SP.transform.position.x < -200f);
-		Assert.True(Car.SP.transform.position.y > -80f, "y " + Car.SP.transform.position.y);
+		Play.More("wait 5\n");
+		Assert.Contains(Mathf.Round(Car.SP.transform.position.x), new[] { -4f, 0f, 4f });
+		Assert.InRange(Car.SP.transform.position.z, -0.5f, 0.5f);
 	}
 
 	[Fact]
