@@ -285,7 +285,7 @@ public class Car : MonoBehaviour {
 			// Rounded to one decimal on landing. 360 degrees or more scores 0.02 per degree, so
 			// 720 scores 14.
 			flyAngle = Mathf.Round(flyAngle*10)/10;
-			if(wasFlying && flyAngle>=360){
+			if(playerCar && wasFlying && flyAngle>=360){
 				// send score
 				scoreboard.AddScore((int)(flyAngle*0.02f));
 				if(Scoreboard.bestAngles < flyAngle){

@@ -150,7 +150,7 @@ public class Events : MonoBehaviour {
         }
 
         if (Network.isServer) {
-            networkView.RPC("StartTimer", RPCMode.Others, timeoutSeconds);
+            networkView.RPC("StartTimer", RPCMode.All, timeoutSeconds);
         } else {
             StartTimer(timeoutSeconds);
         }
@@ -293,7 +293,7 @@ public class Events : MonoBehaviour {
                 }
             }
             if (Network.isServer) {
-                go.networkView.RPC("ClearEvent", RPCMode.Others);
+                go.networkView.RPC("ClearEvent", RPCMode.All);
             } else {
                 go.SendMessage("ClearEvent");
             }
@@ -309,10 +309,12 @@ public class Events : MonoBehaviour {
             }
         }
 
-        if (our_best_picker == Network.player || "" + our_best_picker == "-1" || "" + Network.player == "-1") {
-            scoreboard.AddScore(1000);
-        } else {
-            scoreboard.networkView.RPC("AddScore", our_best_picker, 1000);
+        if (totalCoinsPicked >= thisEventParameter) {
+            if (our_best_picker == Network.player || "" + our_best_picker == "-1" || "" + Network.player == "-1") {
+                scoreboard.AddScore(1000);
+            } else {
+                scoreboard.networkView.RPC("AddScore", our_best_picker, 1000);
+            }
         }
 
         bool didWin = false;
@@ -333,7 +335,7 @@ public class Events : MonoBehaviour {
         GameObject[] gos = GameObject.FindGameObjectsWithTag("Gaps");
         foreach (GameObject go in gos) {
             if (Network.isServer) {
-                go.networkView.RPC("ClearEvent", RPCMode.Others);
+                go.networkView.RPC("ClearEvent", RPCMode.All);
             } else {
                 go.SendMessage("ClearEvent");
             }
@@ -373,7 +375,7 @@ public class Events : MonoBehaviour {
         bool didWin = false;
         if (gain >= scoreGoal) {
             didWin = true;
-            if (bestGainer.networkPlayer == Network.player || "" + bestGainer == "-1" || "" + Network.player == "-1") {
+            if (bestGainer.networkPlayer == Network.player || "" + bestGainer.networkPlayer == "-1" || "" + Network.player == "-1") {
                 Scoreboard.SP.AddScore(1000);
             } else {
                 Scoreboard.SP.networkView.RPC("AddScore", bestGainer.networkPlayer, 1000);
@@ -394,7 +396,7 @@ public class Events : MonoBehaviour {
         GameObject[] gos = GameObject.FindGameObjectsWithTag("Checkpoint");
         foreach (GameObject go in gos) {
             if (Network.isServer) {
-                go.networkView.RPC("ClearEvent", RPCMode.Others);
+                go.networkView.RPC("ClearEvent", RPCMode.All);
             } else {
                 go.SendMessage("ClearEvent");
             }
@@ -411,7 +413,7 @@ public class Events : MonoBehaviour {
         GameObject[] gos = GameObject.FindGameObjectsWithTag("Checkpoint");
         foreach (GameObject go in gos) {
             if (Network.isServer) {
-                go.networkView.RPC("ClearEvent", RPCMode.Others);
+                go.networkView.RPC("ClearEvent", RPCMode.All);
             } else {
                 go.SendMessage("ClearEvent");
             }

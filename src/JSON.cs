@@ -6,8 +6,8 @@ public class JSON : MonoBehaviour
 {
 	/// <summary>
 	/// This is a lightweight parser. Every value is stored as a string, there are no escapes or
-	/// number types, and the first and last characters of the input are skipped as the outer
-	/// braces.
+	/// number types, whitespace outside quotes is skipped, and the first and last characters of
+	/// the input are skipped as the outer braces.
 	/// </summary>
 	public static Hashtable ParseJSON(string json)  
 	{ 
@@ -132,6 +132,11 @@ public class JSON : MonoBehaviour
 					bValue = false;
 					sValue = "";
 				}
+				continue;
+			}
+
+			// Whitespace between tokens is not part of a value
+			if (char.IsWhiteSpace(c)) {
 				continue;
 			}
 

@@ -54,6 +54,12 @@ public class WebTests
 		Hashtable owner = (Hashtable)json["owner"];
 		Assert.Equal(new[] { "id", "tags" }, Sorted(owner.Keys));
 		Assert.Equal("x", ((ArrayList)((ArrayList)owner["tags"])[0])[0]);
+		json = JSON.ParseJSON("{ \"id\" : 7,\n \"tags\" : [ \"x\" , { } ] ,\n \"seen\" : \"yes\" }");
+		Assert.Equal(new[] { "id", "seen", "tags" }, Sorted(json.Keys));
+		Assert.Equal("7", json["id"]);
+		Assert.Equal("x", ((ArrayList)json["tags"])[0]);
+		Assert.Empty((Hashtable)((ArrayList)json["tags"])[1]);
+		Assert.Equal(2, ((ArrayList)json["tags"]).Count);
 
 		Assert.Equal("5d41402abc4b2a76b9719d911017c592", MdC5.Md5Sum("hello"));
 		Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", MdC5.Md5Sum(""));
