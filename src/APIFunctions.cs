@@ -86,6 +86,7 @@ public class APIFunctions : MonoBehaviour
 		// before saving.
 		crashdriveCreditsDoubled=crashdriveCredits*2;
 		unlockedCarsString=PlayerPrefs.GetString("unlockedcars",string.Empty);
+		totalPlayTime=int.Parse(PlayerPrefs.GetString("totalPlayTime","0"));
 
 		initialized=true;
 	}

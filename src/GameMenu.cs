@@ -199,8 +199,7 @@ public class GameMenu : MonoBehaviour {
         }
 
         if (Network.connections.Length > 0) {
-            // Placed at y 280, below the 240-high group, so it may be clipped from view.
-            if (SGUI.Button(new Rect(100, 280, 120, 40), "JOIN NEW SERVER", skin.button)) {
+            if (SGUI.Button(new Rect(100, 180, 120, 40), "JOIN NEW SERVER", skin.button)) {
                 Network.Disconnect();
             }
         }

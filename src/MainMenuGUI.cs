@@ -569,7 +569,7 @@ public class MainMenuGUI : MonoBehaviour
         }
         else
         {
-            string infoText = Language.Get("MAINMENU_LOADING_STARTINGGAME").Replace("${PERCENT}", Mathf.Floor(Application.GetStreamProgressForLevel(levelToLoad) * 100) + string.Empty);
+            string infoText = Language.Get("PRELOADER_LOADINGTEXT").Replace("${PERCENT}", Mathf.Floor(Application.GetStreamProgressForLevel(levelToLoad) * 100) + string.Empty);
             SGUI.Label(new Rect(40, 40, 410, 160), infoText, skin.label);
         }
     }

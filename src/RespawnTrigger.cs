@@ -5,10 +5,9 @@ public class RespawnTrigger : MonoBehaviour {
 		Transform objectHit = collision.transform;
 		
 		Car car;
-		// Uses the root of whatever entered, which must carry a Car. Only the local player's car
-		// respawns.
+		// Uses the root of whatever entered. Only the local player's car respawns.
 		car = objectHit.root.GetComponent<Car>();
-		if(!car.playerCar) return;
+		if(car == null || !car.playerCar) return;
 		car.SpawnCar();
 	}
 }

@@ -51,7 +51,7 @@ public class ScoreColliderScript : MonoBehaviour
 
 		Transform colTransform = collision.transform;		
 		Car carScript = colTransform.root.GetComponent<Car>();
-		if (!carScript.playerCar) {
+		if (carScript == null || !carScript.playerCar) {
 			return;
 		}
 		

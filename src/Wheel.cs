@@ -102,8 +102,7 @@ public class Wheel : MonoBehaviour {
 	private bool flying = false;
 
 	public void SetFlying(bool status){
-		// Ignores status and always clears the flag.
-		flying = false;
+		flying = status;
 	}
 	
 	public bool IsFlying(){
