@@ -9,7 +9,7 @@ using System.Globalization;
 /// </summary>
 public class SGUI {
 	static JFont font;
-	// The laid-out runs of each text drawn, with the font texture they are cut from.
+	// The laid-out runs of each text drawn.
 	static Hashtable textCache = new Hashtable();
 	static int maxCachedTexts = 500;
 
@@ -17,7 +17,6 @@ public class SGUI {
 		public string text;
 		public Color color;
 		public float x, y, width;
-		public Texture2D texture;
 	}
 
 	public static void Init()
@@ -134,7 +133,6 @@ public class SGUI {
 		run.color = color;
 		run.x = x;
 		run.y = y;
-		run.texture = font.texture;
 		return run;
 	}
 
