@@ -61,8 +61,8 @@ public class WebTests
 		Assert.Empty((Hashtable)((ArrayList)json["tags"])[1]);
 		Assert.Equal(2, ((ArrayList)json["tags"]).Count);
 
-		Assert.Equal("5d41402abc4b2a76b9719d911017c592", MdC5.Md5Sum("hello"));
-		Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", MdC5.Md5Sum(""));
+		Assert.Equal("5d41402abc4b2a76b9719d911017c592", Md5.Md5Sum("hello"));
+		Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", Md5.Md5Sum(""));
 
 		XMLNode xml = new XMLParser().Parse("<cars><car name=\"Bolt\"><speed>5</speed></car><car name=\"Apex\"><speed>4</speed></car></cars>");
 		Assert.Equal("Apex", xml.GetValue("cars>0>car>1>@name"));

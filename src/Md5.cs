@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Security.Cryptography;
 using System.Text;
 
-public class MdC5 : MonoBehaviour
+public class Md5 : MonoBehaviour
 {
 	public static string Md5Sum(string strToEncrypt)
 	{
