@@ -405,20 +405,18 @@ public class Car : MonoBehaviour {
 		
 		// steer
 		if (frontWheelSteering) {
-			Transform tempWheel = wheelFR;
 			Quaternion q = Quaternion.LookRotation(
 				new Vector3(steeringInput * (steeringAngle / 90),	// this wat the wheels will turn
 					0, 1.0f + -1.0f * Mathf.Abs(steeringInput * (steeringAngle / 90)))); // this will make the wheels stand straigt up when turning
 			wheelFL.localRotation = q;
-			tempWheel.localRotation = q;
+			wheelFR.localRotation = q;
 		}
 		if (rearWheelSteering) {
-			Transform tempWheel = wheelBL;
 			Quaternion q = Quaternion.LookRotation(
 				new Vector3(-steeringInput * (steeringAngle / 90),	// this wat the wheels will turn
 					0, 1.0f + -1.0f * Mathf.Abs(steeringInput * (steeringAngle / 90)))); // this will make the wheels stand straigt up when turning
 			wheelBR.localRotation = q;
-			tempWheel.localRotation = q;
+			wheelBL.localRotation = q;
 		}
 
 		if (frontWheelDrive || rearWheelDrive) {

@@ -19,7 +19,7 @@ public class FPSCounter : MonoBehaviour {
 	void Awake(){
 		// True when "autoOptimize" is 0, saved when the player picks a quality by hand; then
 		// automatic quality changes are skipped.
-		MANUALLYCHANGEDQ=PlayerPrefs.GetInt("autoOptimize",1)==0 ? true : false;
+		MANUALLYCHANGEDQ=PlayerPrefs.GetInt("autoOptimize",1)==0;
 		lastFrameCount=Time.frameCount;
 		lastTime=Time.time;
 	}

@@ -77,8 +77,7 @@ public class Garage : MonoBehaviour
 		
 		// Whole days since the Unix epoch, e.g. 172800 seconds gives day 2. The int cast of
 		// TotalSeconds overflows in 2038.
-		int ticks = (int) (timestamp / 86400); // seconds in a day
-		int currentDay = int.Parse( "" + ticks);
+		int currentDay = timestamp / 86400; // seconds in a day
 
 		while(!APIFunctions.HasLoaded()) // yield until APIFunctions has been loaded
 			yield return 0;

@@ -40,8 +40,6 @@ class Language
 	
 	public static IEnumerator SetLanguage(MonoBehaviour coroutine) 
 	{
-		int msgCount = 0;
-		
 		// Build the hashtable for message access
 		XMLParser parser = new XMLParser();
 		Hashtable node = (Hashtable)parser.Parse(APIFunctions.SP.tAss.text);
@@ -61,14 +59,11 @@ class Language
 			text = text.Replace("\\n", "\n");
 			
 			langmap[name] = text;
-			msgCount++;
 		}
 		
 		string cultureName = (string)langmap["GAME_NUMBER_FORMAT"];
 		string cultureSymbol = (string)langmap["CURRENCY_SYMBOL"];
 		SetCulture(cultureName, cultureSymbol);		
-		
-		string fontName = (string)langmap["FONT_NAME"];
 
 		coroutine.StartCoroutine(LoadFont(langmap));
 
@@ -77,10 +72,7 @@ class Language
 	
 	static IEnumerator LoadFont(Hashtable langmap)
 	{
-		string textName = "font-latin1_0";
-		textName += "RAND";
-		
-		Texture2D fTexture = (Texture2D)APIFunctions.SP.fTexture;
+		Texture2D fTexture = APIFunctions.SP.fTexture;
 		
 		// messages is replaced here, so Get returns the new texts only after this point.
 		messages = langmap;

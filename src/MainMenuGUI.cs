@@ -178,10 +178,8 @@ public class MainMenuGUI : MonoBehaviour
         }
         // levelBackGrounds is indexed by level number minus 2, so level 2 maps to element 0 and
         // level 3 to element 1; a level number below 2 or beyond the array length throws here.
-        GameObject oldMainObj = levelBackGrounds[from - 2];
-        oldMainObj.SetActiveRecursively(false);
-        oldMainObj = levelBackGrounds[to - 2];
-        oldMainObj.SetActiveRecursively(true);
+        levelBackGrounds[from - 2].SetActiveRecursively(false);
+        levelBackGrounds[to - 2].SetActiveRecursively(true);
         StartCoroutine(Fade.use.Alpha(blackFadeTexture, 0.8f, 0, 0.2f, EaseType.Out));
         bestScore = PlayerPrefs.GetInt("bestscore" + to, 0);
         PlayerPrefs.SetInt("lastLevelToLoad", to);

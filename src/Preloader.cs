@@ -25,8 +25,6 @@ public class Preloader : MonoBehaviour
         Time.timeScale = 1.0f;
         SGUI.Init();
         
-        string lang = PlayerPrefs.GetString("lang", "EN");
-        
         Language.Init(this);
         
         PlayerPrefs.SetInt("ChangingCarFromLevel", 0);
@@ -37,10 +35,10 @@ public class Preloader : MonoBehaviour
         brandingTexture.texture = SpilBranding.GetLogo();
         // Centres the logo on its GUITexture position; a 256x128 logo gets an inset of (-128, -64,
         // 256, 128).
-        brandingTexture.pixelInset = new Rect((float)(-brandingTexture.texture.width / 2),
-                                              (float)(brandingTexture.texture.height / -2),
-                                              (float)brandingTexture.texture.width,
-                                              (float)brandingTexture.texture.height);
+        brandingTexture.pixelInset = new Rect(-brandingTexture.texture.width / 2,
+                                              brandingTexture.texture.height / -2,
+                                              brandingTexture.texture.width,
+                                              brandingTexture.texture.height);
         
         // Runs alongside the fades, so settings can finish before or after the branding.
         StartCoroutine(LoadSettings());
