@@ -203,10 +203,10 @@ public class Events : MonoBehaviour {
             networkView.RPC("StartScoreEvent", RPCMode.OthersBuffered, scoreGoal);
         }
 
-        ArrayList tmp = gameSetup.GetPlayerListCopy();
+        ArrayList players = gameSetup.GetPlayerListCopy();
         ArrayList scoreListCopy = new ArrayList();
 
-        foreach (PlayerInfo playerI in tmp) {
+        foreach (PlayerInfo playerI in players) {
             scoreListCopy.Add(playerI.Clone());
         }
 
@@ -276,8 +276,8 @@ public class Events : MonoBehaviour {
             return;
         }
 
-        ArrayList tmp = gameSetup.GetPlayerList();
-        foreach (PlayerInfo pi in tmp) {
+        ArrayList players = gameSetup.GetPlayerList();
+        foreach (PlayerInfo pi in players) {
             pi.tmpCounter = 0;
         }
 
@@ -301,7 +301,7 @@ public class Events : MonoBehaviour {
 
         int ourBestCounter = 0;
         int totalCoinsPicked = 0;
-        foreach (PlayerInfo pi in tmp) {
+        foreach (PlayerInfo pi in players) {
             totalCoinsPicked += pi.tmpCounter;
             if (pi.tmpCounter >= ourBestCounter) {
                 our_best_picker = pi.networkPlayer;
@@ -363,12 +363,12 @@ public class Events : MonoBehaviour {
 
         PlayerInfo bestGainer = null;
         int gain = 0;
-        foreach (PlayerInfo pi2 in scoreListCopy) {
-            int newScore = gameSetup.GetPlayer(pi2.networkPlayer).score;
-            int myGain = newScore - pi2.score;
+        foreach (PlayerInfo pi in scoreListCopy) {
+            int newScore = gameSetup.GetPlayer(pi.networkPlayer).score;
+            int myGain = newScore - pi.score;
             if (myGain >= gain) {
                 gain = myGain;
-                bestGainer = pi2;
+                bestGainer = pi;
             }
         }
         string scoreBoardMessage;
@@ -464,8 +464,8 @@ public class Events : MonoBehaviour {
             audio.PlayOneShot(endGameSound);
             yield return new WaitForSeconds(0.1f);
             Time.timeScale = 0.0f;
-            float length = Time.realtimeSinceStartup;
-            while (length + 4.0f > Time.realtimeSinceStartup) {
+            float pauseStart = Time.realtimeSinceStartup;
+            while (pauseStart + 4.0f > Time.realtimeSinceStartup) {
                 yield return 0;
             }
 

@@ -19,7 +19,7 @@ public class JSON : MonoBehaviour
 		bool     bValue = false;							// True if we just exitied a quoted string literal
 		string   sValue = "";								// Last value
 		string   sName = "";								// Name for next value
-		bool		refIsNode = false;
+		bool		inArray = false;
 
 		// Parse the JSON
 		for (int i = 1; i < json.Length - 1; ++i) {
@@ -48,14 +48,13 @@ public class JSON : MonoBehaviour
 			
 			// Open container
 			if (c == '{') {
-				// refIsNode set means the current container is an array, so a new object is
-				// appended to rStack instead of being named.
-				if( refIsNode )
+				// In an array, a new object is appended to rStack instead of being named.
+				if( inArray )
 				{
 					rNode = new Hashtable();
 					rStack.Add(rNode);
 					oStack.Add(rStack);
-					refIsNode = false;
+					inArray = false;
 				}
 				else
 				{
@@ -67,7 +66,7 @@ public class JSON : MonoBehaviour
 				continue;
 			}
 			if (c == '[') {
-				if (refIsNode)
+				if (inArray)
 				{
 					rStack.Add(new ArrayList());
 					oStack.Add(rStack);
@@ -80,7 +79,7 @@ public class JSON : MonoBehaviour
 					rNode[sName] = rStack;
 					sName = "";
 				}
-				refIsNode = true;
+				inArray = true;
 				continue;
 			}
 
@@ -88,7 +87,7 @@ public class JSON : MonoBehaviour
 			if (c == ']' || c == '}') {
 				// Save value
 				if (bValue || sValue != "") {
-					if (refIsNode) {
+					if (inArray) {
 						rStack.Add( sValue);
 					} else {
 						rNode[sName] = sValue;
@@ -103,10 +102,10 @@ public class JSON : MonoBehaviour
 				oStack.RemoveAt(oStack.Count - 1);
 				if (oNode is Hashtable) {
 					rNode = (Hashtable) oNode;
-					refIsNode = false;
+					inArray = false;
 				} else {
 					rStack = (ArrayList) oNode;
-					refIsNode = true;
+					inArray = true;
 				}
 				continue;
 			}
@@ -123,7 +122,7 @@ public class JSON : MonoBehaviour
 			if (c == ',') {
 				// Save value
 				if (bValue || sValue != "") {
-					if (refIsNode) {
+					if (inArray) {
 						rStack.Add( sValue);
 					} else {
 						rNode[sName] = sValue;
@@ -145,7 +144,7 @@ public class JSON : MonoBehaviour
 		}
 		// Save compleating
 		if (bValue || sValue != "") {
-			if (refIsNode) {
+			if (inArray) {
 				rStack.Add( sValue);
 			} else {
 				rNode[sName] = sValue;

@@ -16,14 +16,14 @@ public class PlayerInfo {
 	/// copied.
 	/// </summary>
 	public PlayerInfo Clone() {
-		PlayerInfo tmp = new PlayerInfo();
-		tmp.networkPlayer = networkPlayer;
-		tmp.name = name;
-		tmp.transform = transform;
-		tmp.score = score;
-		tmp.rank = rank;
-		tmp.isLocal = isLocal;
-		return tmp;
+		PlayerInfo copy = new PlayerInfo();
+		copy.networkPlayer = networkPlayer;
+		copy.name = name;
+		copy.transform = transform;
+		copy.score = score;
+		copy.rank = rank;
+		copy.isLocal = isLocal;
+		return copy;
 	}
 }
 
@@ -35,9 +35,9 @@ public class PlayerInfoListSorter : IComparer {
 	public int Compare(System.Object x, System.Object y) {
 		int returnval = 0;
 		
-		int x2 = (x as PlayerInfo).score;
-		int y2 = (y as PlayerInfo).score;
-		returnval = y2 - x2;
+		int xScore = (x as PlayerInfo).score;
+		int yScore = (y as PlayerInfo).score;
+		returnval = yScore - xScore;
 		if (returnval == 0) { returnval = string.Compare((x as PlayerInfo).name, (y as PlayerInfo).name, true); }
 
 		return returnval;

@@ -177,14 +177,14 @@ public class Scoreboard : MonoBehaviour {
 	public GUIStyle statBoxStyle;
 
 	public void RebuildScoreList(){
-		ArrayList pi=gameSetup.GetPlayerList();
-		pi.Sort(new PlayerInfoListSorter());
+		ArrayList players=gameSetup.GetPlayerList();
+		players.Sort(new PlayerInfoListSorter());
 		
 		// Counts one line for every player, though only the local player's line is written. The
 		// label height is 30 px per counted line.
 		scoreTextLines=1;
 		scoreText=string.Empty;
-		foreach (PlayerInfo p in pi){
+		foreach (PlayerInfo p in players){
 			scoreTextLines++;
 			if (p.isLocal){
 				scoreText+="Score: \\cFF0000FF"+p.score+"\\cFFFFFFFF\n";	
