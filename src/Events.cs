@@ -122,27 +122,27 @@ public class Events : MonoBehaviour {
         int timeoutSeconds = 10;
         if (currentEvent == GameEvent.purplegap) {
             StartPurpleGapEvent();
-            timeoutSeconds = 240;
+            timeoutSeconds = (int) GameEventTimeouts.purplegap;
         } else if (currentEvent == GameEvent.checkpointrace) {
             StartCheckpointRace();
             if (challengeParamter != 0) {
                 timeoutSeconds = challengeParamter * 60;
             } else {
-                timeoutSeconds = 5 * 60;
+                timeoutSeconds = (int) GameEventTimeouts.checkpointrace;
             }
         } else if (currentEvent == GameEvent.scoregain) {
             int score = 2000;
             if (challengeParamter != 0) {
                 score = challengeParamter;
             }
-            timeoutSeconds = 180;
+            timeoutSeconds = (int) GameEventTimeouts.scoregain;
             StartCoroutine(StartScoreEvent(score));
         } else if (currentEvent == GameEvent.pickupevent) {
             int goal = 15;
             if (challengeParamter != 0) {
                 goal = challengeParamter;
             }
-            timeoutSeconds = 240;
+            timeoutSeconds = (int) GameEventTimeouts.pickupevent;
             thisEventParameter = goal;
             StartPickupEvent(goal);
         } else {
@@ -210,7 +210,7 @@ public class Events : MonoBehaviour {
             scoreListCopy.Add(playerI.Clone());
         }
 
-        scoreWaitTime = Time.time + 3 * 60;
+        scoreWaitTime = Time.time + (int) GameEventTimeouts.scoregain;
         while (scoreWaitTime > Time.time) {
             yield return new WaitForSeconds(1.0f);
         }
