@@ -16,14 +16,14 @@ public class PlayerInfo {
 	/// copied.
 	/// </summary>
 	public PlayerInfo Clone() {
-		PlayerInfo copy = new PlayerInfo();
-		copy.networkPlayer = networkPlayer;
-		copy.name = name;
-		copy.transform = transform;
-		copy.score = score;
-		copy.rank = rank;
-		copy.isLocal = isLocal;
-		return copy;
+		PlayerInfo tmp = new PlayerInfo();
+		tmp.networkPlayer = networkPlayer;
+		tmp.name = name;
+		tmp.transform = transform;
+		tmp.score = score;
+		tmp.rank = rank;
+		tmp.isLocal = isLocal;
+		return tmp;
 	}
 }
 
